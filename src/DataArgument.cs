@@ -38,6 +38,22 @@ namespace AppWebcUpdate
         
         public static string ARG_DEF_WININIFLAG = "t_wi_f";
 
+        // 引数の定義
+        public const string ARG_DEF_MODE = "-m";
+        public const string ARG_DEF_BASEPATH = "-b";
+        public const string ARG_DEF_REGRIP = "-r";
+        public const string ARG_DEF_REGWEB = "-w";
+        public const string ARG_DEF_BACKUPFOLDER = "-z";
+        public const string ARG_DEF_KEEPBACKUPFOLDER = "-k";
+        public const string ARG_DEF_HIDEDIALOG = "-h";
+        public const string ARG_DEF_LAUNCHNAME = "-p";
+        public const string ARG_DEF_DEBUGDIALOG = "-l";
+        public const string ARG_DEF_DEBUG = "-v";
+        public const string ARG_DEF_INSTALL_RIP = "-i";
+        public const string ARG_DEF_UNINSTALL_RIP = "-u";
+        public const string ARG_DEF_INSTALL_WEB = "-iw";
+        public const string ARG_DEF_UNINSTALL_WEB = "-uw";
+
         private int i_runMode;
 
         /// <summary>

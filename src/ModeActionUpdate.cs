@@ -375,11 +375,11 @@ namespace AppWebcUpdate
                             // When the launcher path contains the old launcher name it is swapped
                             // for the mode-specific name; if no name is found, LaunchName keeps
                             // its value from the previous entry.
-                            if( DataArgument.Instance.propArgP.Contains( DataArgument.NAME_LANCH_OLD_ELLEREN )){
-                                LaunchNameNew = GetELLERENLaunchNameByMode( DataArgument.Instance.propArgM);
+                            if( DataArgument.Instance.propArgP.Contains( DataArgument.NAME_LANCH_OLD_MIWS )){
+                                LaunchNameNew = GetMIWSLaunchNameByMode( DataArgument.Instance.propArgM);
                                 if (LaunchNameNew != null)
                                 {
-                                    LaunchName = DataArgument.Instance.propArgP.Replace(DataArgument.NAME_LANCH_OLD_ELLEREN, LaunchNameNew);
+                                    LaunchName = DataArgument.Instance.propArgP.Replace(DataArgument.NAME_LANCH_OLD_MIWS, LaunchNameNew);
                                 }
                             }
                             else
