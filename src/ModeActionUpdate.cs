@@ -91,7 +91,7 @@ namespace AppWebcUpdate
                     }
                     // propArgV starts true and is cleared by the debug argument, so the version
                     // range check is skipped only in debug runs.
-                    if (!DataArgument.Instance.propArgV)
+                    if (DataArgument.Instance.propArgV)
                     {
                         if (DataBasic.Instance.propVerRipMin > versionread || DataBasic.Instance.propVerRipMax < versionread)
                         {
@@ -103,8 +103,8 @@ namespace AppWebcUpdate
                     {
                         Directory.CreateDirectory(GetFolderPathName(DataArgument.Instance.propArgR));
                     }
-                    // The marker is created empty; the version number is not written into it, so
-                    // later runs take the other branch and parse its first line.
+                    // The marker is created empty; finalize writes the new version into it after a
+                    // good update, and later runs take the other branch and parse its first line.
                     using(System.IO.FileStream fs = File.Create(GetFilePathName(DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION))){
                         if( fs != null ){
                             fs.Close();
@@ -132,7 +132,7 @@ namespace AppWebcUpdate
                     // int.Parse throws on an empty or non-numeric line; the catch below then
                     // returns false with Status still set to normal.
                     versionstore = int.Parse(str);
-                    if (!DataArgument.Instance.propArgV)
+                    if (DataArgument.Instance.propArgV)
                     {
                         if (DataBasic.Instance.propVerRipMin > versionstore || DataBasic.Instance.propVerRipMax < versionstore)
                         {
@@ -204,14 +204,20 @@ namespace AppWebcUpdate
             }
         }
         /// <summary>
-        /// Does nothing with Status; in this mode nothing is written on completion.
+        /// After a good update, writes the new version into the RIP version marker.
         /// </summary>
         public override void finalize(ref int Status)
         {
-            int tmp;
             try
             {
-                tmp = Status;
+                if (Status == Form1.RESULT_CODE_NORMAL)
+                {
+                    if (!Write1Line(GetFilePathName(DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION), DataBasic.Instance.propVerRip.ToString()))
+                    {
+                        Status = Form1.RESULT_CODE_ERR_RIP_VERSION_NOTREG;
+                        throw new Exception("");
+                    }
+                }
             }
 
 
@@ -282,9 +288,9 @@ namespace AppWebcUpdate
             {
                 if (DataArgument.Instance.propBackupDataDelete)
                 {
-                    // Directory.Delete without the recursive flag fails on a non-empty folder;
-                    // that failure is only logged.
-                    Directory.Delete(DataArgument.Instance.propBackupFolder);
+                    // The folder holds the backup file, so it is deleted with its contents; a
+                    // failure is only logged.
+                    Directory.Delete(DataArgument.Instance.propBackupFolder, true);
                 }
               
             }

@@ -26,6 +26,13 @@ namespace AppWebcUpdate
 
             try
             {
+                // The files of this update go into the web component's folder.
+                if (!RegistryCtrl.GetKeyString(true, DataArgument.Instance.propRegW, RegistryCtrl.REG_ENTRY_INSTALL_DIR, out str))
+                {
+                    Status = Form1.RESULT_CODE_ERR_WEB_NOTINSTALL;
+                    throw new Exception("");
+                }
+                DataBasic.Instance.propRootWeb = str;
 
                 // When the version file exists it is used; otherwise the registry version is
                 // copied into a new file, and that branch skips the range check.
@@ -158,11 +165,11 @@ namespace AppWebcUpdate
             {
                 if (DataArgument.Instance.propLauncherRun && DataBasic.Instance.propRunexeCnt > 0)
                 {
-                    // Every entry starts a process; cmd and arg keep the last folder-permission
-                    // values, so a non-matching first entry starts with a null file name and ends
-                    // the loop in the catch.
+                    // Only folder-permission entries start a process; entries of other kinds
+                    // leave cmd null and are skipped.
                     for (int i = 0; i < DataManager.propDataRunExe.Length; i++)
                     {
+                        cmd = null;
                         if (DataManager.propDataRunExe[i].propProcKind == AbDataRunExe.RUN_EXE_KIND_FOLDERPERMIT_CANGE)
                         {
                             Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -173,6 +180,10 @@ namespace AppWebcUpdate
                             // このプログラムはExcuteプログラムを待つので問題なし。
                             flag2 = false;
 
+                        }
+                        if (cmd == null)
+                        {
+                            continue;
                         }
                         Process process = new Process();
                         process.StartInfo.UseShellExecute = false;

@@ -40,12 +40,16 @@ namespace AppWebcUpdate.Tests
                     File.Copy(file, Path.Combine(App, Path.GetFileName(file)));
                 }
             }
+            Exe = Path.Combine(App, "AppWebcUpdate.exe");
             Standin(Launcher);
 
             var host = new List<string> { "RIP_KEY=" + RipKey, "WEB_KEY=" + WebKey };
             host.AddRange(hostVariables);
             Assert0(Exec("env", string.Join(" ", host) + " " + Path.Combine(Stubs, "windows-host") + " " + Root, Root));
         }
+
+        /// <summary>The exe that Run starts: the built one, copied into the sandbox.</summary>
+        public string Exe;
 
         public string Launcher { get { return Path.Combine(Root, "AppMIWSLauncher.exe"); } }
         public string Rip { get { return Path.Combine(Root, "rip"); } }
@@ -72,10 +76,16 @@ namespace AppWebcUpdate.Tests
             return full;
         }
 
-        /// <summary>Runs the exe as a user does, under this host; -1 comes back as -1.</summary>
         public int Run(params string[] args)
         {
-            var info = new ProcessStartInfo("mono", Path.Combine(App, "AppWebcUpdate.exe") + " " + string.Join(" ", args));
+            return RunWith(null, args);
+        }
+
+        /// <summary>Runs the exe as a user does, under this host, and what the user does while it
+        /// runs; -1 comes back as -1.</summary>
+        public int RunWith(string xdotool, params string[] args)
+        {
+            var info = new ProcessStartInfo("mono", Exe + " " + string.Join(" ", args));
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Root, "registry");
             info.EnvironmentVariables["HOME"] = Path.Combine(Root, "home");
@@ -89,7 +99,7 @@ namespace AppWebcUpdate.Tests
             {
                 info.EnvironmentVariables[pair.Key] = pair.Value;
             }
-            return unchecked((sbyte)Exec(info));
+            return unchecked((sbyte)Exec(info, xdotool));
         }
 
         /// <summary>A value of Mono's registry store of this host, or null.</summary>
@@ -141,11 +151,15 @@ namespace AppWebcUpdate.Tests
             return Exec(new ProcessStartInfo(file, args) { WorkingDirectory = dir });
         }
 
-        private static int Exec(ProcessStartInfo info)
+        private static int Exec(ProcessStartInfo info, string xdotool = null)
         {
             info.UseShellExecute = false;
             using (Process process = Process.Start(info))
             {
+                if (xdotool != null)
+                {
+                    Assert0(Exec("timeout", "60 xdotool " + xdotool, info.WorkingDirectory));
+                }
                 if (!process.WaitForExit(120000))
                 {
                     process.Kill();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Xunit;
@@ -6,10 +7,10 @@ namespace AppWebcUpdate.Tests
 {
     public class UpdateTests
     {
-        /// <summary>UpdateSetting.xml: product 0001, versions 600000..600199, ver_rip 600200.</summary>
+        /// <summary>A setting file: product 0001, versions 600000..600199, ver_rip 600150.</summary>
         public static string Setting(string counts, string sections)
         {
-            return "<UpdateSetting><basic><ver_rip>600200</ver_rip><ver_rip_min>600000</ver_rip_min>"
+            return "<UpdateSetting><basic><ver_rip>600150</ver_rip><ver_rip_min>600000</ver_rip_min>"
                 + "<ver_rip_max>600199</ver_rip_max><product_count>1</product_count><product_0>0001</product_0>"
                 + counts + "</basic>" + sections + "</UpdateSetting>";
         }
@@ -17,9 +18,9 @@ namespace AppWebcUpdate.Tests
         public const string CopyRip = "<fi_copy><rip><id0><dirname>Rip</dirname></id0></rip></fi_copy>";
 
         /// <summary>The full update's setting: copy, delete, shortcut, registry and a helper program.</summary>
-        private static Sandbox FullUpdateHost()
+        private static Sandbox FullUpdateHost(params string[] hostVariables)
         {
-            var box = new Sandbox();
+            var box = new Sandbox(hostVariables);
             box.Write("app/Module/Rip/tool.txt", "tool");
             box.Write("app/Module/Rip/LocalizeKey_Literal004_x.txt", "localized");
             box.Write("app/Module/Rip/Thumbs.db", "thumbs");
@@ -39,10 +40,14 @@ namespace AppWebcUpdate.Tests
             return box;
         }
 
-        private static string[] FullUpdateArgs(Sandbox box, string key = "miwsupdate")
+        /// <summary>An update's arguments; agreed: -l (the terms count as agreed), checkOff: -v.</summary>
+        private static string[] Args(Sandbox box, string mode = "-m:rlp", string key = "miwsupdate", bool agreed = true, bool checkOff = false)
         {
-            return new[] { "-m:rlp", "-b:" + box.Root, "-z:" + box.Backup, "-k:" + key, "-p:" + box.Launcher,
-                "-r:" + box.RipKey, "-w:" + box.WebKey, "-l", "-h" };
+            var args = new List<string> { mode, "-b:" + box.Root, "-z:" + box.Backup, "-k:" + key, "-p:" + box.Launcher,
+                "-r:" + box.RipKey, "-w:" + box.WebKey, "-h" };
+            if (agreed) args.Add("-l");
+            if (checkOff) args.Add("-v");
+            return args.ToArray();
         }
 
         [Fact]
@@ -50,7 +55,7 @@ namespace AppWebcUpdate.Tests
         {
             using (var box = FullUpdateHost())
             {
-                Assert.Equal(0, box.Run(FullUpdateArgs(box)));
+                Assert.Equal(0, box.Run(Args(box)));
 
                 Assert.Equal("tool", File.ReadAllText(Path.Combine(box.Rip, "Rip", "tool.txt")));
                 Assert.Equal("localized", File.ReadAllText(Path.Combine(box.Rip, "Rip", "Update.txt")));
@@ -73,12 +78,143 @@ namespace AppWebcUpdate.Tests
         {
             using (var box = FullUpdateHost())
             {
-                Assert.Equal(-1, box.Run(FullUpdateArgs(box, "wrong")));
+                Assert.Equal(-1, box.Run(Args(box, key: "wrong")));
 
                 Assert.False(Directory.Exists(Path.Combine(box.Rip, "Rip")));
                 Assert.True(File.Exists(Path.Combine(box.Rip, "Old", "old.txt")));
                 Assert.Null(box.Registry(true, "SOFTWARE\\Galtenex\\Updated", "Done"));
                 Assert.Equal("", box.Log(box.Root));
+            }
+        }
+
+        [Fact]
+        public void DisagreeingToTheTermsChangesNothing()
+        {
+            using (var box = FullUpdateHost())
+            {
+                Assert.Equal(-1, box.RunWith("search --sync --name \"^License Agreement$\" key --window %1 Escape", Args(box, agreed: false)));
+
+                Assert.False(Directory.Exists(Path.Combine(box.Rip, "Rip")));
+                Assert.Contains("Not Agree.", File.ReadAllText(Path.Combine(box.Root, "AppWebcUpdate.log")));
+            }
+        }
+
+        [Fact]
+        public void UnknownProductIsRefused()
+        {
+            using (var box = FullUpdateHost("PRODUCT_CODE=0002"))
+            {
+                Assert.Equal(-1, box.Run(Args(box)));
+                Assert.False(Directory.Exists(Path.Combine(box.Rip, "Rip")));
+            }
+        }
+
+        [Fact]
+        public void MissingSettingFileIsRefused()
+        {
+            using (var box = FullUpdateHost())
+            {
+                File.Delete(Path.Combine(box.App, "UpdateSetting.xml"));
+                Assert.Equal(-1, box.Run(Args(box)));
+                Assert.True(File.Exists(box.Backup));
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void VersionOutOfRangeIsRefusedUnlessTheCheckIsOff(bool checkOff)
+        {
+            using (var box = FullUpdateHost("RIP_VERSION=700000"))
+            {
+                Assert.Equal(checkOff ? 0 : -1, box.Run(Args(box, checkOff: checkOff)));
+
+                Assert.Equal(checkOff, File.Exists(Path.Combine(box.Rip, "Rip", "tool.txt")));
+                Assert.Equal(checkOff, !Directory.Exists(Path.GetDirectoryName(box.Backup)));
+            }
+        }
+
+        [Fact]
+        public void SecondFullUpdateReadsTheMarkerTheFirstWrote()
+        {
+            using (var box = FullUpdateHost())
+            {
+                Assert.Equal(0, box.Run(Args(box)));
+                Assert.Equal("600150", File.ReadAllText(box.Marker(box.RipKey)).Trim());
+
+                File.Delete(Path.Combine(box.Rip, "Rip", "tool.txt"));
+                box.Write("backup/data.zip", "backup");
+                Assert.Equal(0, box.Run(Args(box)));
+                Assert.True(File.Exists(Path.Combine(box.Rip, "Rip", "tool.txt")));
+                Assert.Equal("600150", File.ReadAllText(box.Marker(box.RipKey)).Trim());
+            }
+        }
+
+        /// <summary>Web-only update: copy into the web folder, runexe [another kind, folder permission].</summary>
+        private static Sandbox WebUpdateHost(string marker)
+        {
+            var box = new Sandbox();
+            box.Write("app/Module/Web/page.txt", "page");
+            box.Write("backup/data.zip", "backup");
+            box.Standin(Path.Combine(box.App, "other.exe"));
+            box.Standin(Path.Combine(box.App, "perm.exe"));
+            Directory.CreateDirectory(Path.GetDirectoryName(box.Marker(box.WebKey)));
+            if (marker != null)
+            {
+                File.WriteAllText(box.Marker(box.WebKey), marker + "\n");
+            }
+            box.Write("app/UpdateSetting.xml", Setting("<ficp_web_count>1</ficp_web_count><runexe_count>2</runexe_count>",
+                "<fi_copy><web><id0><dirname>Web</dirname></id0></web></fi_copy><runexe>"
+                + "<id0><ProcKind>0</ProcKind><exename>other.exe</exename></id0>"
+                + "<id1><ProcKind>4</ProcKind><exename>perm.exe</exename><arg>Users</arg></id1></runexe>"));
+            return box;
+        }
+
+        [Theory]
+        [InlineData(null)]
+        [InlineData("600100")]
+        public void WebUpdateCopiesWritesVersionRunsPermissionHelperOnceAndLauncher(string marker)
+        {
+            using (var box = WebUpdateHost(marker))
+            {
+                Assert.Equal(0, box.Run(Args(box, "-m:fwup")));
+
+                Assert.Equal("page", File.ReadAllText(Path.Combine(box.Web, "Web", "page.txt")));
+                Assert.Equal("600150", File.ReadAllText(box.Marker(box.WebKey)).Trim());
+                Assert.False(File.Exists(box.Backup));
+                // Once, with <SystemDrive>\<arg>; Mono's process start reads the backslash as an escape.
+                Assert.Matches("^perm\\.exe C:\\\\?Users\n$", box.Log(box.App));
+                Assert.Contains("-w:" + box.WebKey, box.Log(box.Root, "-w:"));
+            }
+        }
+
+        [Fact]
+        public void WebUpdateOutOfRangeExitsZeroAndCopiesNothing()
+        {
+            using (var box = WebUpdateHost("700000"))
+            {
+                Assert.Equal(0, box.Run(Args(box, "-m:fwup")));
+
+                Assert.False(Directory.Exists(Path.Combine(box.Web, "Web")));
+                Assert.Equal("700000", File.ReadAllText(box.Marker(box.WebKey)).Trim());
+                Assert.True(File.Exists(box.Backup));
+            }
+        }
+
+        [Fact]
+        public void ParameterSwitchRunCopiesKeepsMarkerAndBackup()
+        {
+            using (var box = FullUpdateHost())
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(box.Marker(box.RipKey)));
+                File.WriteAllText(box.Marker(box.RipKey), "600100\n");
+
+                Assert.Equal(0, box.Run("-b:" + box.Root, "-z:" + box.Backup, "-r:" + box.RipKey, "-w:" + box.WebKey, "-l", "-h"));
+
+                Assert.True(File.Exists(Path.Combine(box.Rip, "Rip", "tool.txt")));
+                Assert.Equal("600100", File.ReadAllText(box.Marker(box.RipKey)).Trim());
+                Assert.True(File.Exists(box.Backup));
+                Assert.Contains("helper.exe -x", box.Log(box.App));
             }
         }
     }
