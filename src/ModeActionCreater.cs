@@ -24,6 +24,15 @@ namespace AppWebcUpdate
             {
                 action = new ModeActionUpdatePram();
             }
+            else if (runMode == DataArgument.RUN_MODE_INSTALL || runMode == DataArgument.RUN_MODE_INSTALL_FWUP)
+            {
+                action = new ModeActionInstall();
+            }
+            else if (runMode == DataArgument.RUN_MODE_UNINSTALL_COPY || runMode == DataArgument.RUN_MODE_UNINSTALL_DELETE ||
+                runMode == DataArgument.RUN_MODE_UNINSTALL_DELETE_FWUP)
+            {
+                action = new ModeActionUnInstall();
+            }
             return action;
         }
     }
