@@ -68,12 +68,11 @@ namespace AppWebcUpdate.Tests
             Assert0(Exec("chmod", "+x " + path, Root));
         }
 
-        public string Write(string path, string text)
+        public void Write(string path, string text)
         {
             string full = Path.Combine(Root, path);
             Directory.CreateDirectory(Path.GetDirectoryName(full));
             File.WriteAllText(full, text);
-            return full;
         }
 
         public int Run(params string[] args)
