@@ -92,20 +92,23 @@ namespace AppWebcUpdate
         {
             if (!i_IsEnd)
             {
+                // The work stops at its next step; Form1_Shown then closes the window.
                 i_IsCancel = true;
+                e.Cancel = true;
             }
         }
 
         private void Form1_Shown(object sender, EventArgs e)
         {
             int status = _Run();
+            i_IsEnd = true;
 
             if (i_IsCancel)
             {
+                this.Close();
                 return;
             }
             i_Status = status;
-            i_IsEnd = true;
 
             if (DataArgument.Instance.propArgH)
             {

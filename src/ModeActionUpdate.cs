@@ -103,12 +103,12 @@ namespace AppWebcUpdate
                     {
                         Directory.CreateDirectory(GetFolderPathName(DataArgument.Instance.propArgR));
                     }
-                    // The marker is created empty; finalize writes the new version into it after a
-                    // good update, and later runs take the other branch and parse its first line.
-                    using(System.IO.FileStream fs = File.Create(GetFilePathName(DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION))){
-                        if( fs != null ){
-                            fs.Close();
-                        }
+                    // The marker is created with the registry version; finalize writes the new version
+                    // into it after a good update, and later runs take the other branch and parse it.
+                    if (!Write1Line(GetFilePathName(DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION), versionread.ToString()))
+                    {
+                        Status = Form1.RESULT_CODE_ERR_RIP_VERSION_NOTREG;
+                        throw new Exception("");
                     }
                     // Written only on the first pass, and only when the registry version is at or
                     // below the threshold, e.g. 520038 qualifies and 520039 does not.
@@ -129,7 +129,7 @@ namespace AppWebcUpdate
                         Status = Form1.RESULT_CODE_ERR_RIP_NOTVERSION;
                         throw new Exception("");
                     }
-                    // int.Parse throws on an empty or non-numeric line; the catch below then
+                    // int.Parse throws on a non-numeric line; the catch below then
                     // returns false with Status still set to normal.
                     versionstore = int.Parse(str);
                     if (DataArgument.Instance.propArgV)

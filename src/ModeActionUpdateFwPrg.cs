@@ -59,6 +59,10 @@ namespace AppWebcUpdate
                         Status = Form1.RESULT_CODE_ERR_RIP_NOTVERSION;
                         throw new Exception("");
                     }
+                    if (!Directory.Exists(GetFolderPathName(DataArgument.Instance.propArgW)))
+                    {
+                        Directory.CreateDirectory(GetFolderPathName(DataArgument.Instance.propArgW));
+                    }
                     if (!Write1Line(GetFilePathName(DataArgument.Instance.propArgW, RegistryCtrl.REG_ENTRY_VERSION), versionstore.ToString()))
                     {
                         Status = Form1.RESULT_CODE_ERR_RIP_VERSION_NOTREG;

@@ -33,7 +33,7 @@ namespace AppWebcUpdate.Tests
             Directory.CreateDirectory(App);
 
             string built = AppDomain.CurrentDomain.BaseDirectory;
-            foreach (string pattern in new[] { "AppWebcUpdate.exe*", "Localize.xml", "System.*.dll" })
+            foreach (string pattern in new[] { "AppWebcUpdate.exe*", "Localize.xml" })
             {
                 foreach (string file in Directory.GetFiles(built, pattern))
                 {
@@ -81,8 +81,8 @@ namespace AppWebcUpdate.Tests
         }
 
         /// <summary>Runs the exe as a user does, under this host, and what the user does while it
-        /// runs; -1 comes back as -1.</summary>
-        public int RunWith(string xdotool, params string[] args)
+        /// runs (a bash script, run in the sandbox); -1 comes back as -1.</summary>
+        public int RunWith(string user, params string[] args)
         {
             var info = new ProcessStartInfo("mono", Exe + " " + string.Join(" ", args));
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
@@ -98,7 +98,7 @@ namespace AppWebcUpdate.Tests
             {
                 info.EnvironmentVariables[pair.Key] = pair.Value;
             }
-            return unchecked((sbyte)Exec(info, xdotool));
+            return unchecked((sbyte)Exec(info, user));
         }
 
         /// <summary>A value of Mono's registry store of this host, or null.</summary>
@@ -150,14 +150,15 @@ namespace AppWebcUpdate.Tests
             return Exec(new ProcessStartInfo(file, args) { WorkingDirectory = dir });
         }
 
-        private static int Exec(ProcessStartInfo info, string xdotool = null)
+        private static int Exec(ProcessStartInfo info, string user = null)
         {
             info.UseShellExecute = false;
             using (Process process = Process.Start(info))
             {
-                if (xdotool != null)
+                if (user != null)
                 {
-                    Assert0(Exec("timeout", "60 xdotool " + xdotool, info.WorkingDirectory));
+                    File.WriteAllText(Path.Combine(info.WorkingDirectory, "user.sh"), user);
+                    Assert0(Exec("timeout", "60 bash user.sh", info.WorkingDirectory));
                 }
                 if (!process.WaitForExit(120000))
                 {

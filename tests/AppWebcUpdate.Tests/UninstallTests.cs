@@ -48,9 +48,8 @@ namespace AppWebcUpdate.Tests
                 string temp = Path.Combine(box.Root, "uninstall");
                 Assert.Equal(0, box.Run("-u:" + temp));
 
-                // The copy runs from the temp folder; Mono finds the resource reader's assemblies in the install.
+                // The copy runs from the temp folder on its own.
                 box.Exe = Path.Combine(temp, "AppWebcUpdate.exe");
-                box.Env["MONO_PATH"] = box.App;
                 Assert.Equal(0, box.Run("-u", "-r:" + box.RipKey, "-w:" + box.WebKey, "-h"));
 
                 Assert.False(Directory.Exists(Path.Combine(box.Rip, "Rip")));

@@ -92,7 +92,7 @@ namespace AppWebcUpdate.Tests
         {
             using (var box = FullUpdateHost())
             {
-                Assert.Equal(-1, box.RunWith("search --sync --name \"^License Agreement$\" key --window %1 Escape", Args(box, agreed: false)));
+                Assert.Equal(-1, box.RunWith("xdotool search --sync --name '^License Agreement$' key --window %1 Escape", Args(box, agreed: false)));
 
                 Assert.False(Directory.Exists(Path.Combine(box.Rip, "Rip")));
                 Assert.Contains("Not Agree.", File.ReadAllText(Path.Combine(box.Root, "AppWebcUpdate.log")));
@@ -100,12 +100,39 @@ namespace AppWebcUpdate.Tests
         }
 
         [Fact]
-        public void UnknownProductIsRefused()
+        public void ClosingTheWindowDuringTheCopyStopsTheWorkAndEndsCancelled()
+        {
+            using (var box = FullUpdateHost())
+            {
+                for (int i = 0; i < 20000; i++)
+                {
+                    File.WriteAllText(Path.Combine(box.App, "Module", "Rip", "f" + i + ".txt"), "");
+                }
+                // A window manager closes the window as a user does, once some files have landed,
+                // and is stopped when the window is gone.
+                Assert.Equal(1, box.RunWith("openbox 2> /dev/null & until wmctrl -m > /dev/null 2>&1; do sleep 0.1; done\n"
+                    + "until [ $(ls rip/Rip 2> /dev/null | wc -l) -gt 100 ]; do sleep 0.1; done\n"
+                    + "wmctrl -c Update; while wmctrl -l | grep -q Update; do sleep 0.1; done; kill %1\n", Args(box)));
+
+                Assert.True(Directory.GetFiles(Path.Combine(box.Rip, "Rip")).Length < 20002);
+                Assert.True(File.Exists(box.Backup));
+                Assert.Equal("", box.Log(box.Root));
+            }
+        }
+
+        [Fact]
+        public void UnknownProductIsRefusedAndALaterUpdateStillRuns()
         {
             using (var box = FullUpdateHost("PRODUCT_CODE=0002"))
             {
                 Assert.Equal(-1, box.Run(Args(box)));
                 Assert.False(Directory.Exists(Path.Combine(box.Rip, "Rip")));
+
+                string setting = Path.Combine(box.App, "UpdateSetting.xml");
+                File.WriteAllText(setting, File.ReadAllText(setting).Replace("<product_0>0001<", "<product_0>0002<"));
+                Assert.Equal(0, box.Run(Args(box)));
+                Assert.True(File.Exists(Path.Combine(box.Rip, "Rip", "tool.txt")));
+                Assert.Equal("600150", File.ReadAllText(box.Marker(box.RipKey)).Trim());
             }
         }
 
@@ -158,9 +185,9 @@ namespace AppWebcUpdate.Tests
             box.Write("backup/data.zip", "backup");
             box.Standin(Path.Combine(box.App, "other.exe"));
             box.Standin(Path.Combine(box.App, "perm.exe"));
-            Directory.CreateDirectory(Path.GetDirectoryName(box.Marker(box.WebKey)));
             if (marker != null)
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(box.Marker(box.WebKey)));
                 File.WriteAllText(box.Marker(box.WebKey), marker + "\n");
             }
             box.Write("app/UpdateSetting.xml", Setting("<ficp_web_count>1</ficp_web_count><runexe_count>2</runexe_count>",
