@@ -493,18 +493,9 @@ namespace AppWebcUpdate
                 // 相対パス取得
                 s_prhead = pathUri.MakeRelativeUri(relativeUri).ToString();
 
-                // Uri escapes spaces; they are restored so the file system path matches the real
-                // names.
-                if (s_prhead.Contains("%20"))
-                {
-                    s_prhead = s_prhead.Replace("%20", " ");
-                }
-
-                // スペースが%2520 に変換されている場合
-                if (s_prhead.Contains("%2520"))
-                {
-                    s_prhead = s_prhead.Replace("%2520", " ");
-                }
+                // Uri escapes spaces, percent signs and other characters; they are restored so the
+                // file system path matches the real names.
+                s_prhead = Uri.UnescapeDataString(s_prhead);
 
                 // Windowsの区切り文字に統一する
                 sarray = s_prhead.Split('/');

@@ -80,9 +80,10 @@ namespace AppWebcUpdate
                     throw new Exception("");
                 }
 
-                // A missing version marker file means this is the first pass for this product, so
-                // the version is taken from the registry and the marker is created.
-                if (!File.Exists(GetFilePathName(DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION)))
+                // A missing or empty version marker file means this is the first pass for this
+                // product, so the version is taken from the registry and the marker is written.
+                if (!File.Exists(GetFilePathName(DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION))
+                    || new FileInfo(GetFilePathName(DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION)).Length == 0)
                 {
                     if (!RegistryCtrl.GetKeyDword(true, REG_DEF_GALTENEX + "\\" + DataArgument.Instance.propArgR, RegistryCtrl.REG_ENTRY_VERSION, out versionread))
                     {
@@ -129,9 +130,11 @@ namespace AppWebcUpdate
                         Status = Form1.RESULT_CODE_ERR_RIP_NOTVERSION;
                         throw new Exception("");
                     }
-                    // int.Parse throws on a non-numeric line; the catch below then
-                    // returns false with Status still set to normal.
-                    versionstore = int.Parse(str);
+                    if (!int.TryParse(str, out versionstore))
+                    {
+                        Status = Form1.RESULT_CODE_ERR_RIP_NOTVERSION;
+                        throw new Exception("");
+                    }
                     if (DataArgument.Instance.propArgV)
                     {
                         if (DataBasic.Instance.propVerRipMin > versionstore || DataBasic.Instance.propVerRipMax < versionstore)
@@ -321,7 +324,7 @@ namespace AppWebcUpdate
                     }
                     Process run = new Process();
                     run.StartInfo.UseShellExecute = false;
-                    run.StartInfo.RedirectStandardOutput = true;
+                    run.StartInfo.RedirectStandardOutput = false;
                     run.StartInfo.FileName = cmd;
                     run.StartInfo.Arguments = arg;
                     run.StartInfo.WorkingDirectory = null;
@@ -380,8 +383,8 @@ namespace AppWebcUpdate
                         {
                             // When the launcher path contains the old launcher name it is swapped
                             // for the mode-specific name; if no name is found, LaunchName keeps
-                            // its value from the previous entry.
-                            if( DataArgument.Instance.propArgP.Contains( DataArgument.NAME_LANCH_OLD_MIWS )){
+                            // its value from the previous entry. Without a launcher path -p: is empty.
+                            if( DataArgument.Instance.propArgP != null && DataArgument.Instance.propArgP.Contains( DataArgument.NAME_LANCH_OLD_MIWS )){
                                 LaunchNameNew = GetMIWSLaunchNameByMode( DataArgument.Instance.propArgM);
                                 if (LaunchNameNew != null)
                                 {
@@ -501,7 +504,7 @@ namespace AppWebcUpdate
 
                         Process process = new Process();
                         process.StartInfo.UseShellExecute = false;
-                        process.StartInfo.RedirectStandardOutput = true;
+                        process.StartInfo.RedirectStandardOutput = false;
                         process.StartInfo.FileName = cmd;
                         process.StartInfo.Arguments = arg;
                         process.StartInfo.WorkingDirectory = null;

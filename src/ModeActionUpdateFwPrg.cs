@@ -43,7 +43,11 @@ namespace AppWebcUpdate
                         Status = Form1.RESULT_CODE_ERR_RIP_NOTVERSION;
                         throw new Exception("");
                     }
-                    versionstore = int.Parse(str);
+                    if (!int.TryParse(str, out versionstore))
+                    {
+                        Status = Form1.RESULT_CODE_ERR_RIP_NOTVERSION;
+                        throw new Exception("");
+                    }
                     if (DataBasic.Instance.propVerRipMin > versionstore || DataBasic.Instance.propVerRipMax < versionstore)
                     {
                         // An out-of-range version yields the firmware range code, which Main
@@ -191,7 +195,7 @@ namespace AppWebcUpdate
                         }
                         Process process = new Process();
                         process.StartInfo.UseShellExecute = false;
-                        process.StartInfo.RedirectStandardOutput = true;
+                        process.StartInfo.RedirectStandardOutput = false;
                         process.StartInfo.FileName = cmd;
                         process.StartInfo.Arguments = arg;
                         process.StartInfo.WorkingDirectory = null;

@@ -19,6 +19,8 @@ namespace AppWebcUpdate
 		public static extern int RegOpenKeyEx(UIntPtr hKey, string subKey, uint options,[param:MarshalAs(UnmanagedType.I4)]int sam, out UIntPtr phkResult);
 		[DllImport("advapi32.dll",SetLastError=true, CharSet=CharSet.Unicode) ]
 		public static extern int RegQueryValueEx(UIntPtr hKey,string lpValueName,Int32 lpReserved,out uint lpType,StringBuilder lpData,ref Int32 lpcbData);
+		[DllImport("advapi32.dll",SetLastError=true) ]
+		public static extern int RegCloseKey(UIntPtr hKey);
 
 		//レジストリのキー
 		public static UIntPtr HKEY_CURRENT_USER  = (UIntPtr)0x80000001;
@@ -80,7 +82,8 @@ namespace AppWebcUpdate
 					throw new Exception("");
 
 				//キーから値を取る
-				value = (string)key.GetValue(EntryName);
+				using (key)
+					value = (string)key.GetValue(EntryName);
 
 				retStatus=true;
 			}
@@ -119,7 +122,8 @@ namespace AppWebcUpdate
 					throw new Exception("");
 
 				//キーから値を取る
-				value = (int)key.GetValue(EntryName);
+				using (key)
+					value = (int)key.GetValue(EntryName);
 
 				retStatus=true;
 			}
@@ -159,7 +163,8 @@ namespace AppWebcUpdate
 					throw new Exception("");
 				}
 				//キーから値を取る
-				val = (int)key.GetValue(EntryName,999999);
+				using (key)
+					val = (int)key.GetValue(EntryName,999999);
 				// Throwing here only sends control to the shared logging catch; retStatus is
 				// already false.
 				if(val == 999999)
@@ -203,15 +208,20 @@ namespace AppWebcUpdate
 				{
 					if (local)
 					{
-						// The handle returned in key is not closed here; only the zero result is
-						// used.
+						// Only the zero result is used; the handle returned in key is closed again.
 						if (RegOpenKeyEx(HKEY_LOCAL_MACHINE,SubKey,0,KEY_QUERY_VALUE|KEY_WOW64_64KEY,out key) == 0)
+						{
 							retStatus=true;
+							RegCloseKey(key);
+						}
 					}
 					else
 					{
 						if (RegOpenKeyEx(HKEY_CURRENT_USER,SubKey,0,KEY_QUERY_VALUE|KEY_WOW64_64KEY,out key) == 0)
+						{
 							retStatus=true;
+							RegCloseKey(key);
+						}
 					}
 				}
 				else
@@ -220,13 +230,15 @@ namespace AppWebcUpdate
 					if (local)
 					{
 						// The managed API opens keys in this process's own registry view.
-						if (Registry.LocalMachine.OpenSubKey(SubKey)!=null)
-							retStatus=true;
-						else
-						{
-							if (Registry.CurrentUser.OpenSubKey(SubKey)!=null)
+						using (RegistryKey openKey = Registry.LocalMachine.OpenSubKey(SubKey))
+							if (openKey!=null)
 								retStatus=true;
-						}
+					}
+					else
+					{
+						using (RegistryKey openKey = Registry.CurrentUser.OpenSubKey(SubKey))
+							if (openKey!=null)
+								retStatus=true;
 					}
 				}
 			}
@@ -263,7 +275,8 @@ namespace AppWebcUpdate
 					throw new Exception("");
 
 				//キーに値を設定
-				key.SetValue(EntryName,value);
+				using (key)
+					key.SetValue(EntryName,value);
 				retStatus = true;
 			}
 			catch(Exception ex)
@@ -299,7 +312,8 @@ namespace AppWebcUpdate
 					throw new Exception("");
 
 				//キーに値を設定
-				key.SetValue(EntryName,value);
+				using (key)
+					key.SetValue(EntryName,value);
 				retStatus = true;
 			}
 			catch(Exception ex)
@@ -328,8 +342,9 @@ namespace AppWebcUpdate
 					key = Registry.CurrentUser.OpenSubKey(SubKey,true);
 
 				//削除
-				if (key!= null)
-					key.DeleteValue(EntryName,false);
+				using (key)
+					if (key!= null)
+						key.DeleteValue(EntryName,false);
 			}
 			catch(Exception ex)
 			{
@@ -379,6 +394,7 @@ namespace AppWebcUpdate
 				//作成が失敗したら例外を返す	
 				if (key == null)
 					throw new Exception("");
+				key.Close();
 
 				retStatus = true;
 			}

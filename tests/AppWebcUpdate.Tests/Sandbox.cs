@@ -68,6 +68,14 @@ namespace AppWebcUpdate.Tests
             Assert0(Exec("chmod", "+x " + path, Root));
         }
 
+        /// <summary>Copies the stand-in program to path, behind a first step that writes more to
+        /// its output than a pipe holds.</summary>
+        public void ChattyStandin(string path)
+        {
+            Standin(path);
+            File.WriteAllText(path, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' x\n. " + Path.Combine(Stubs, "standin") + "\n");
+        }
+
         public void Write(string path, string text)
         {
             string full = Path.Combine(Root, path);

@@ -24,9 +24,10 @@ namespace AppWebcUpdate.Tests
             box.Write("app/Module/Rip/tool.txt", "tool");
             box.Write("app/Module/Rip/LocalizeKey_Literal004_x.txt", "localized");
             box.Write("app/Module/Rip/Thumbs.db", "thumbs");
+            box.Write("app/Module/Rip/100% [a#b].txt", "odd");
             box.Write("rip/Old/old.txt", "old");
             box.Write("backup/data.zip", "backup");
-            box.Standin(Path.Combine(box.App, "helper.exe"));
+            box.ChattyStandin(Path.Combine(box.App, "helper.exe"));
             box.Write("app/UpdateSetting.xml", Setting(
                 "<ficp_rip_count>1</ficp_rip_count><fide_rip_count>1</fide_rip_count><shortcut_count>1</shortcut_count>"
                 + "<registry_count>1</registry_count><runexe_count>1</runexe_count>",
@@ -59,6 +60,7 @@ namespace AppWebcUpdate.Tests
 
                 Assert.Equal("tool", File.ReadAllText(Path.Combine(box.Rip, "Rip", "tool.txt")));
                 Assert.Equal("localized", File.ReadAllText(Path.Combine(box.Rip, "Rip", "Update.txt")));
+                Assert.Equal("odd", File.ReadAllText(Path.Combine(box.Rip, "Rip", "100% [a#b].txt")));
                 Assert.False(File.Exists(Path.Combine(box.Rip, "Rip", "Thumbs.db")));
                 Assert.False(File.Exists(Path.Combine(box.Rip, "Old", "old.txt")));
 
@@ -174,6 +176,14 @@ namespace AppWebcUpdate.Tests
                 Assert.Equal(0, box.Run(Args(box)));
                 Assert.True(File.Exists(Path.Combine(box.Rip, "Rip", "tool.txt")));
                 Assert.Equal("600150", File.ReadAllText(box.Marker(box.RipKey)).Trim());
+
+                // An empty marker holds no version: the registry's is taken, as on a first pass.
+                File.WriteAllText(box.Marker(box.RipKey), "");
+                File.Delete(Path.Combine(box.Rip, "Rip", "tool.txt"));
+                box.Write("backup/data.zip", "backup");
+                Assert.Equal(0, box.Run(Args(box)));
+                Assert.True(File.Exists(Path.Combine(box.Rip, "Rip", "tool.txt")));
+                Assert.Equal("600150", File.ReadAllText(box.Marker(box.RipKey)).Trim());
             }
         }
 
@@ -184,7 +194,7 @@ namespace AppWebcUpdate.Tests
             box.Write("app/Module/Web/page.txt", "page");
             box.Write("backup/data.zip", "backup");
             box.Standin(Path.Combine(box.App, "other.exe"));
-            box.Standin(Path.Combine(box.App, "perm.exe"));
+            box.ChattyStandin(Path.Combine(box.App, "perm.exe"));
             if (marker != null)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(box.Marker(box.WebKey)));
@@ -235,6 +245,12 @@ namespace AppWebcUpdate.Tests
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(box.Marker(box.RipKey)));
                 File.WriteAllText(box.Marker(box.RipKey), "600100\n");
+                // A firmware-update helper before the other one, with no launcher path (-p) given.
+                box.Standin(Path.Combine(box.App, "fwup.exe"));
+                string setting = Path.Combine(box.App, "UpdateSetting.xml");
+                File.WriteAllText(setting, File.ReadAllText(setting).Replace("<runexe_count>1<", "<runexe_count>2<")
+                    .Replace("<runexe><id0>", "<runexe><id0><ProcKind>1</ProcKind><exename>fwup.exe</exename><arg>-f</arg></id0><id1>")
+                    .Replace("</id0></runexe>", "</id1></runexe>"));
 
                 Assert.Equal(0, box.Run("-b:" + box.Root, "-z:" + box.Backup, "-r:" + box.RipKey, "-w:" + box.WebKey, "-l", "-h"));
 
@@ -242,6 +258,7 @@ namespace AppWebcUpdate.Tests
                 Assert.Equal("600100", File.ReadAllText(box.Marker(box.RipKey)).Trim());
                 Assert.True(File.Exists(box.Backup));
                 Assert.Contains("helper.exe -x", box.Log(box.App));
+                Assert.Contains("fwup.exe -f -b:" + box.Root + " -p:\n", box.Log(box.App, "fwup.exe"));
             }
         }
     }
