@@ -333,7 +333,6 @@ namespace AppWebcUpdate
 
                     run.Start();
                     run.WaitForExit();
-                    int ret = run.ExitCode;
                 }
 
             }
@@ -352,17 +351,16 @@ namespace AppWebcUpdate
             string cmd = null;
             string arg = null;
             string Path = null;
-            string LanguagePath = null;
-            string LanguagePath2 = null;
-            bool flag = false;
-            bool flag2 = false;
+            string InstallDirPath = null;
+            string ProfilePath = null;
+            bool IsWaitExit = false;
+            bool IsShowSplash = false;
 
             string WarningMsg = null;
             string WarningTitle = null;
             Splash WarningSplash = null;
 
             string LaunchName = null;
-            string argument = null;
             string LaunchNameNew = null;
 
             try
@@ -375,8 +373,8 @@ namespace AppWebcUpdate
                     for (int i = 0; i < DataManager.propDataRunExe.Length; i++)
                     {
                         // Reset per entry so settings from the previous helper never carry over.
-                        flag = false;
-                        flag2 = false;
+                        IsWaitExit = false;
+                        IsShowSplash = false;
                         cmd = null;
                         arg = null;
                         if (DataManager.propDataRunExe[i].propProcKind == AbDataRunExe.RUN_EXE_KIND_FWUP_INSTALL)
@@ -412,7 +410,7 @@ namespace AppWebcUpdate
                             {
                                 Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                                 cmd = Path + "\\" + DataManager.propDataRunExe[i].propExename;
-                                flag = true;
+                                IsWaitExit = true;
                                 // このプログラムはExcuteプログラムを待つので問題なし。
                             }
 
@@ -420,7 +418,7 @@ namespace AppWebcUpdate
                         else if (DataManager.propDataRunExe[i].propProcKind == AbDataRunExe.RUN_EXE_KIND_DONGLEDRIVER_INSTALL)
                         {
                             WarningTitle = Localize.Instance.GetLocalizeString("Literal011");
-                            WarningMsg = Localize.Instance.GetLocalizeString("Msg016"); ;
+                            WarningMsg = Localize.Instance.GetLocalizeString("Msg016");
                             // The user is told before the dongle driver runs; this box blocks
                             // until dismissed.
                             System.Windows.Forms.MessageBox.Show(WarningMsg, WarningTitle, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1); 
@@ -429,8 +427,8 @@ namespace AppWebcUpdate
                             cmd = Path + "\\" + DataManager.propDataRunExe[i].propExename;
                             arg = DataManager.propDataRunExe[i].propArg;
 
-                            flag = true;
-                            flag2 = true;
+                            IsWaitExit = true;
+                            IsShowSplash = true;
                             // Reused as the text of the splash shown while the driver installer
                             // runs.
                             WarningMsg = Localize.Instance.GetLocalizeString("Literal012");
@@ -444,10 +442,10 @@ namespace AppWebcUpdate
                             // The folder path is resolved on the system drive, e.g. "C:\" plus the
                             // entry's argument.
                             arg = Environment.GetEnvironmentVariable("SystemDrive") + "\\" + DataManager.propDataRunExe[i].propArg;
-                            flag = true;
+                            IsWaitExit = true;
 
                             // このプログラムはExcuteプログラムを待つので問題なし。
-                            flag2 = false;
+                            IsShowSplash = false;
                         }
                         else if (DataManager.propDataRunExe[i].propProcKind == AbDataRunExe.RUN_EXE_KIND_NORMAL_INSTALL)
                         {
@@ -459,41 +457,41 @@ namespace AppWebcUpdate
                             Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                             cmd = Path + "\\" + DataManager.propDataRunExe[i].propExename;
                             arg = DataManager.propDataRunExe[i].propArg;
-                            flag = true;
+                            IsWaitExit = true;
 
                             // このプログラムはExcuteプログラムを待つので問題なし。
-                            flag2 = false;
+                            IsShowSplash = false;
                         }
                         // This is a separate if, not part of the chain above, so it runs after
                         // that chain has had its turn.
                         if (DataManager.propDataRunExe[i].propProcKind == AbDataRunExe.RUN_EXE_KIND_PROFILE_INSTALL)
                         {
 
-                            // The return value is ignored; if the key is missing LanguagePath is
+                            // The return value is ignored; if the key is missing InstallDirPath is
                             // null and the paths below become relative.
-                            RegistryCtrl.GetKeyString(true, DataArgument.Instance.propRegR, RegistryCtrl.REG_ENTRY_INSTALL_DIR, out LanguagePath);
-                            cmd = LanguagePath + "\\bin\\" + DataManager.propDataRunExe[i].propExename;
+                            RegistryCtrl.GetKeyString(true, DataArgument.Instance.propRegR, RegistryCtrl.REG_ENTRY_INSTALL_DIR, out InstallDirPath);
+                            cmd = InstallDirPath + "\\bin\\" + DataManager.propDataRunExe[i].propExename;
                             arg = DataManager.propDataRunExe[i].propArg;
 
 
                             // Input and device profile files are passed only when they exist under
                             // the product's temporary profile folder.
-                            LanguagePath2 = LanguagePath + "\\Tmp\\RL01\\Profile\\InputProfile.txt";
-                            if (File.Exists(LanguagePath2))
+                            ProfilePath = InstallDirPath + "\\Tmp\\RL01\\Profile\\InputProfile.txt";
+                            if (File.Exists(ProfilePath))
                             {
-                                arg = arg + " -i:\"" + LanguagePath2 + "\"";
+                                arg = arg + " -i:\"" + ProfilePath + "\"";
                             }
 
-                            LanguagePath2 = LanguagePath + "\\Tmp\\RL01\\Profile\\DeviceProfile.txt";
-                            if (File.Exists(LanguagePath2))
+                            ProfilePath = InstallDirPath + "\\Tmp\\RL01\\Profile\\DeviceProfile.txt";
+                            if (File.Exists(ProfilePath))
                             {
-                                arg = arg + " -d:\"" + LanguagePath2 + "\"";
+                                arg = arg + " -d:\"" + ProfilePath + "\"";
                             }
 
-                            flag = true;
+                            IsWaitExit = true;
 
                             // このプログラムはExcuteプログラムを待つので問題なし。
-                            flag2 = false;
+                            IsShowSplash = false;
 
                         }
 
@@ -514,24 +512,22 @@ namespace AppWebcUpdate
                         process.Start();
                         // The splash is shown only for helpers that both wait and warn; it stays
                         // up until the process exits.
-                        if (flag && flag2 != false)
+                        if (IsWaitExit && IsShowSplash)
                         {
                             WarningSplash = new Splash();
                             WarningSplash.SetMsg(WarningMsg);
                             WarningSplash.Show();
                             WarningSplash.Refresh(); 
                             process.WaitForExit();
-                            int ret = process.ExitCode;
                             WarningSplash.Close();
                         }
                         else
                         {
-                            // Helpers with flag false are started and left running without
+                            // Helpers with IsWaitExit false are started and left running without
                             // waiting.
-                            if (flag)
+                            if (IsWaitExit)
                             {
                                 process.WaitForExit();
-                                int ret = process.ExitCode;
                             }
                         }
                     }

@@ -166,8 +166,8 @@ namespace AppWebcUpdate
             string arg = null;
             string Path = null;
             string WarningMsg = null;
-            bool flag = false;
-            bool flag2 = false;
+            bool IsWaitExit = false;
+            bool IsShowSplash = false;
             Splash WarningSplash = null;
             try
             {
@@ -183,10 +183,10 @@ namespace AppWebcUpdate
                             Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                             cmd = Path + "\\" + DataManager.propDataRunExe[i].propExename;
                             arg = Environment.GetEnvironmentVariable("SystemDrive") + "\\" + DataManager.propDataRunExe[i].propArg;
-                            flag = true;
+                            IsWaitExit = true;
 
                             // このプログラムはExcuteプログラムを待つので問題なし。
-                            flag2 = false;
+                            IsShowSplash = false;
 
                         }
                         if (cmd == null)
@@ -203,22 +203,20 @@ namespace AppWebcUpdate
 
 
                         process.Start();
-                        if (flag && flag2 != false)
+                        if (IsWaitExit && IsShowSplash)
                         {
                             WarningSplash = new Splash();
                             WarningSplash.SetMsg(WarningMsg);
                             WarningSplash.Show();
                             WarningSplash.Refresh();
                             process.WaitForExit();
-                            int ret = process.ExitCode;
                             WarningSplash.Close();
                         }
                         else
                         {
-                            if (flag)
+                            if (IsWaitExit)
                             {
                                 process.WaitForExit();
-                                int ret = process.ExitCode;
                             }
                         }
 
