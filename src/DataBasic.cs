@@ -191,7 +191,7 @@ namespace AppWebcUpdate
             set { i_CurrentFolder = value; }
         }
 
-        #region MyRegion
+        #region Count
         public int propFicpRipCnt
         {
             get { return ficp_rip_count ; }

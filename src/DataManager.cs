@@ -79,7 +79,7 @@ namespace AppWebcUpdate
         {
             get
             {
-                // Same lazy rule as the night-batch copy list: null while the count is 0,
+                // Same lazy rule as the RIP copy list: null while the count is 0,
                 // otherwise one default instance per node.
                 if ((DataBasic.Instance.propFicpWebCnt != 0) && (dataFileCpWeb == null))
                 {

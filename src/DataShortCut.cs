@@ -113,7 +113,7 @@ namespace AppWebcUpdate
         /// </summary>
         public DataShortCut()
         {
-            // The defaults are delete, with the link pointing to the night-batch environment.
+            // The defaults are delete, with the link pointing to the RIP environment.
             i_Create = false;
             i_rootFolder = null;
             i_dirNameJa = null;

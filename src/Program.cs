@@ -36,7 +36,6 @@ namespace AppWebcUpdate
                 }
 
 
-                param = new String[2];
                 for (int loopCnt = 0; loopCnt < args.Length; loopCnt++)
                 {
                     // Each argument is split on the first colon only, so values may hold colons,
@@ -267,7 +266,7 @@ namespace AppWebcUpdate
                 mForm = new Form1();
                 mForm.propAbModeActionCtrl = mActionCtrl;
 
-                Application.Run((Form)mForm);
+                Application.Run(mForm);
 
                 if (mForm.propStatus == Form1.RESULT_CODE_NORMAL)
                 {

@@ -553,15 +553,13 @@ namespace AppWebcUpdate
         /// </summary>
         private bool _AnalyzeBasic(XmlTextReader reader)
         {
-            int i;
             int idNum;
             bool result = false;
             int product = 0;
-            string[] tmpLimitArray = null;
+            string[] tmpProductNumArray = null;
 
             try
             {
-                i = 0;
                 // nodeType を読み込む（読み込むノードが無い場合は戻り値 false  ）
                 while (reader.Read())
                 {
@@ -600,7 +598,7 @@ namespace AppWebcUpdate
                             // and the section fails.
                             product = Convert.ToInt32(reader.ReadString());
                             DataBasic.Instance.propProductCnt = product;
-                            tmpLimitArray = new string[product];
+                            tmpProductNumArray = new string[product];
                         }
 
                         //ficp_rip_count
@@ -663,9 +661,7 @@ namespace AppWebcUpdate
                                     // error, and a suffix that is not a number is ignored.
                                     if (DataBasic.Instance.propProductCnt > idNum)
                                     {
-                                        tmpLimitArray[idNum] = reader.ReadString();
-
-                                        i++;
+                                        tmpProductNumArray[idNum] = reader.ReadString();
                                     }
                                 }
                             }
@@ -677,7 +673,7 @@ namespace AppWebcUpdate
                         if (reader.LocalName.Equals("basic"))
                         {
                             // If product_count never appeared, this stores null.
-                            DataBasic.Instance.propProductNumArray = tmpLimitArray;
+                            DataBasic.Instance.propProductNumArray = tmpProductNumArray;
                             result = true;
                             break;
                         }
